@@ -1,0 +1,7 @@
+namespace SELDAREX_Constants
+{
+    public enum EUpdateWhat
+    {
+        Parameter
+    }
+}

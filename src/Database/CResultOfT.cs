@@ -1,0 +1,7 @@
+namespace SELDAREX_Database
+{
+    public class CResult<T> : CResult
+    {
+        public T Result { get; set; }
+    }
+}
