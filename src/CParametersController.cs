@@ -18,9 +18,7 @@ namespace ElvoLix
         [Obsolete("Use : .GetValue<T>( category + \" - \" + name , defaultValue )")]
         public T GetSettingValue<T>(string category, string name, T defaultValue)
         {
-            // The key joins category and name with "-" and no spaces, while the Obsolete text
-            // suggests " - "; following that text literally yields a different parameter name.
-            return this.GetValue<T>(category + "-" + name, defaultValue);
+            return this.GetValue<T>(category + " - " + name, defaultValue);
         }
 
         [Obsolete("Use : .GetValue( category + \" - \" + name , defaultValue )")]
@@ -740,12 +738,10 @@ namespace ElvoLix
             CResult result = new CResult();
             try
             {
-                // The rows are deleted before their parameter guids are read, so the query below
-                // may return nothing and no update may be signalled.
-                result = CContext.Database.Delete<CTargetedParameter>(guidsTargetedParameters, 10000);
-
                 var guidsParameters = CContext.Database.Queryable<CTargetedParameter>()
                     .Where( tp => guidsTargetedParameters.Contains( tp.Guid ) ).Select( tp => tp.ParameterGuid ).ToArray();
+
+                result = CContext.Database.Delete<CTargetedParameter>(guidsTargetedParameters, 10000);
 
                 if (guidsParameters != null && guidsParameters.Length > 0)
                 {
