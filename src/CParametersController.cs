@@ -211,7 +211,7 @@ namespace ElvoLix
                 CParameter parameter = this.getParameter(
                     applicationShortName,
                     parameterName,
-                    value);
+                    null);
 
                 // Only one override per parameter and target guid is kept: an existing row is
                 // updated in place instead of adding a second one.
@@ -259,7 +259,7 @@ namespace ElvoLix
                 CParameter parameter = this.getParameter(
                     applicationShortName,
                     parameterName,
-                    value);
+                    null);
 
                 CTargetedParameter targetedParameter =
                     CContext.Database.Queryable<CTargetedParameter>().Where( tg =>
@@ -304,7 +304,7 @@ namespace ElvoLix
                 CParameter parameter = this.getParameter(
                     applicationShortName,
                     parameterName,
-                    value);
+                    null);
 
                 CTargetedParameter targetedParameter =
                     CContext.Database.Queryable<CTargetedParameter>().Where( tg =>

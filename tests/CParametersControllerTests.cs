@@ -63,6 +63,11 @@ namespace BackEnd.Tests
             Assert.Equal("it", this.parameters.GetValue(Language, "?", this.contact.Guid));
             Assert.Equal("fr", this.parameters.GetValue(Language, "?", this.domain.Guid));
             Assert.Equal("en", this.parameters.GetValue(Language, "?"));
+
+            this.parameters.SetValueForUser("Mine", this.contact.Guid, "it");
+            this.parameters.SetValueForGroup("Ours", this.group.Guid, "de");
+            this.parameters.SetValueForDomain("Theirs", this.domain.Guid, "fr");
+            Assert.Equal(new string[] { null, null, null }, new[] { "Mine", "Ours", "Theirs" }.Select(name => this.parameters.GetValue(name, "?")));
         }
 
         [Fact]
