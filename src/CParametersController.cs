@@ -248,7 +248,8 @@ namespace ElvoLix
         /// <param name="guidUser">The guid of user.</param>
         /// <param name="value">The value.</param>
         /// <param name="applicationShortName">The short name of application.</param>
-        public void SetValueForUser(string parameterName, string guidUser, string value, string applicationShortName = null)
+        /// <returns>true if the override was saved.</returns>
+        public bool SetValueForUser(string parameterName, string guidUser, string value, string applicationShortName = null)
         {
             try
             {
@@ -278,11 +279,12 @@ namespace ElvoLix
                 }
 
                 targetedParameter.Value = value;
-                this.SaveTargetedParameter(targetedParameter);
+                return string.IsNullOrEmpty(this.SaveTargetedParameter(targetedParameter).ErrorMessage);
             }
             catch (Exception ex)
             {
                 CLogger.Error(ex);
+                return false;
             }
         }
 
@@ -467,15 +469,19 @@ namespace ElvoLix
             try
             {
                 CContact user = CContext.Controllers.Tokens.GetUserByToken(guidToken, true);
+                int result = 0;
 
                 foreach (CMiniParameter miniParameter in miniParameters)
                 {
                     // No application name is passed, so the parameter is looked up by name alone;
                     // with the same name in several applications the first match is updated.
-                    this.SetValueForUser(miniParameter.Name, user.Guid, miniParameter.Value);
+                    if (!this.SetValueForUser(miniParameter.Name, user.Guid, miniParameter.Value))
+                    {
+                        result = -10;
+                    }
                 }
 
-                return 0;
+                return result;
             }
             catch (Exception ex)
             {
@@ -555,10 +561,7 @@ namespace ElvoLix
         {
             try
             {
-                // SetValueForUser catches its own errors, so 0 is returned even when the save
-                // failed.
-                this.SetValueForUser(miniParameter.Name, guidUser, miniParameter.Value);
-                return 0;
+                return this.SetValueForUser(miniParameter.Name, guidUser, miniParameter.Value) ? 0 : -10;
             }
             catch (Exception ex)
             {

@@ -15,7 +15,7 @@ namespace SELDAREX_Interfaces
         T GetValue<T>(string parameterName, T defaultValue, string guidUserOrDomain = null, string applicationShortName = null);
         void SetValueForInstall(string parameterName, string value, string applicationShortName = null);
         void SetValueForDomain(string parameterName, string guidDomain, string value, string applicationShortName = null);
-        void SetValueForUser(string parameterName, string guidUser, string value, string applicationShortName = null);
+        bool SetValueForUser(string parameterName, string guidUser, string value, string applicationShortName = null);
         void SetValueForGroup(string parameterName, string guidGroup, string value, string applicationShortName = null);
         void SetValuesForGroup(string guidGroup, CMiniParameter[] miniParameters);
         void SetValueForInstall<T>(string parameterName, T value, string applicationShortName = null);
