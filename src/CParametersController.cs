@@ -821,11 +821,11 @@ namespace ElvoLix
                         // The file is expected to hold one element per parameter under the root,
                         // whose children are Name, Category, ApplicationShortName, Type, Level and
                         // DefaultValue; the name is matched exactly and case-sensitively.
-                        XElement category = doc.Root.Elements().Where(
+                        XElement parameterElement = doc.Root.Elements().Where(
                             e => e.Elements().Any(p => p.Name.LocalName == "Name" && p.Value == parameterName)).FirstOrDefault();
 
                         parameter = new CParameter();
-                        if (category == null)
+                        if (parameterElement == null)
                         {
                             parameter.ApplicationGuid = guidApplication;
                             parameter.Name = parameterName;
@@ -836,24 +836,24 @@ namespace ElvoLix
                             // When the file has a definition, its application, category and
                             // default win over the arguments, so defaultValue is ignored.
                             parameter.ApplicationGuid =
-                                                     category.Elements().Where( e => e.Name.LocalName == "ApplicationShortName" )
+                                                     parameterElement.Elements().Where( e => e.Name.LocalName == "ApplicationShortName" )
                                                         .Select( e => SELDAREX_Constants.CSeldarexApplicationsGuids.Get( e.Value ) ).FirstOrDefault();
 
-                            parameter.Category = category.Elements().Where( e => e.Name.LocalName == "Category" ).Select( e => e.Value )
+                            parameter.Category = parameterElement.Elements().Where( e => e.Name.LocalName == "Category" ).Select( e => e.Value )
                                                         .FirstOrDefault();
 
-                            parameter.Name =     category.Elements().Where( e => e.Name.LocalName == "Name" ).Select( e => e.Value )
+                            parameter.Name =     parameterElement.Elements().Where( e => e.Name.LocalName == "Name" ).Select( e => e.Value )
                                                         .FirstOrDefault();
 
-                            parameter.Type =     category.Elements().Where( e => e.Name.LocalName == "Type" ).Select( e => e.Value )
+                            parameter.Type =     parameterElement.Elements().Where( e => e.Name.LocalName == "Type" ).Select( e => e.Value )
                                                         .FirstOrDefault() ?? "";
 
                             // An empty or missing Level becomes 0; a non-numeric value makes
                             // int.Parse throw and nothing is saved.
-                            parameter.Level =    category.Elements().Where( e => e.Name.LocalName == "Level" )
+                            parameter.Level =    parameterElement.Elements().Where( e => e.Name.LocalName == "Level" )
                                .Select( e => string.IsNullOrWhiteSpace( e.Value ) ? 0 : int.Parse( e.Value ) ).FirstOrDefault();
 
-                            parameter.DefaultValue = category.Elements().Where( e => e.Name.LocalName == "DefaultValue" ).Select( e => e.Value )
+                            parameter.DefaultValue = parameterElement.Elements().Where( e => e.Name.LocalName == "DefaultValue" ).Select( e => e.Value )
                                                         .FirstOrDefault();
                         }
                         var result1 = CContext.Database.Save(parameter);
