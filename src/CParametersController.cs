@@ -748,12 +748,12 @@ namespace ElvoLix
 
                 if (guidsParameters != null && guidsParameters.Length > 0)
                 {
-                    var guids = CContext.Database.Queryable<CParameter>()
+                    var parameterNames = CContext.Database.Queryable<CParameter>()
                             .Where( p => guidsParameters.Contains(p.Guid) ).Select( p => p.Name ).ToArray();
 
-                    if (guids != null && guids.Length > 0)
+                    if (parameterNames != null && parameterNames.Length > 0)
                     {
-                        CContext.Controllers.Update.SignalUpdate(EUpdateWhat.Parameter, guids);
+                        CContext.Controllers.Update.SignalUpdate(EUpdateWhat.Parameter, parameterNames);
                     }
                 }
             }
@@ -856,11 +856,11 @@ namespace ElvoLix
                             parameter.DefaultValue = parameterElement.Elements().Where( e => e.Name.LocalName == "DefaultValue" ).Select( e => e.Value )
                                                         .FirstOrDefault();
                         }
-                        var result1 = CContext.Database.Save(parameter);
+                        var result = CContext.Database.Save(parameter);
                         // A failed save throws, so callers never get back a parameter without a
                         // stored guid.
-                        result1.ThrowIfError();
-                        parameter = result1.Result;
+                        result.ThrowIfError();
+                        parameter = result.Result;
                     }
                 }
                 return parameter;
