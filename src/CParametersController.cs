@@ -13,7 +13,7 @@ namespace ElvoLix
 
     public class CParametersController : IParametersController
     {
-        #region Exiting Controller's functions
+        #region Existing Controller's functions
 
         [Obsolete("Use : .GetValue<T>( category + \" - \" + name , defaultValue )")]
         public T GetSettingValue<T>(string category, string name, T defaultValue)
